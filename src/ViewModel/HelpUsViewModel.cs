@@ -1,0 +1,16 @@
+using GalaSoft.MvvmLight;
+
+namespace QuaroLix.ViewModel
+{
+    // helper class to fix the Cider to set the DataContext of per control
+    public class HelpUsViewModel : ViewModelBase
+    {
+        /// <summary>
+        /// Holds no state or commands. ViewModelBase supplies property change notification.
+        /// </summary>
+        public HelpUsViewModel()
+        {
+
+        }
+    }
+}
