@@ -37,7 +37,7 @@ namespace QuaroLix.View
         private void OnContentRendered()
         {
             string textLink = Properties.Resources.LetStartTextFooter;
-            var textBlock = UIHelper.FindChild<TextBlock>(this, "TextLinkFooter");
+            var textBlock = QuaroLix.Util.UIHelper.FindChild<TextBlock>(this, "TextLinkFooter");
             // Clearing first stops repeated Loaded events from adding the text twice. If there is
             // no opening marker, the footer stays blank.
             textBlock.Inlines.Clear();
