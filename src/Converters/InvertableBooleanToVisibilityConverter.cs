@@ -16,7 +16,7 @@ namespace QuaroLix.Converters
         /// <summary>
         /// The value must be a bool, or the cast throws. The parameter must be null or the exact
         /// string "Normal" or "Inverted". Enum.Parse is case-sensitive here and throws on any other
-        /// text.
+        /// text. Normal maps true to Visible and false to Collapsed; Inverted maps the other way.
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
@@ -34,7 +34,7 @@ namespace QuaroLix.Converters
             }
             else
             {
-                return boolValue ? Visibility.Collapsed : Visibility.Visible;
+                return boolValue ? Visibility.Visible : Visibility.Collapsed;
             }
         }
 

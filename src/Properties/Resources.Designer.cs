@@ -57,6 +57,51 @@ namespace QuaroLix.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Starting the app from your drive.
+        /// </summary>
+        public static string AnimationHeader {
+            get {
+                return ResourceManager.GetString("AnimationHeader", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Open the drive on any computer and start the app from its folder..
+        /// </summary>
+        public static string AnimationTextFooter {
+            get {
+                return ResourceManager.GetString("AnimationTextFooter", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Choose a USB drive.
+        /// </summary>
+        public static string ChooseDiskTextHeader {
+            get {
+                return ResourceManager.GetString("ChooseDiskTextHeader", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Close.
+        /// </summary>
+        public static string CloseButton {
+            get {
+                return ResourceManager.GetString("CloseButton", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Customer support.
+        /// </summary>
+        public static string CustomerSupportLink {
+            get {
+                return ResourceManager.GetString("CustomerSupportLink", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to https://support.calbelia.com/presentation-lite.
         /// </summary>
         public static string CustomerSupportURL {
@@ -84,11 +129,38 @@ namespace QuaroLix.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to No internet connection.
+        /// </summary>
+        public static string ErrorTextHeader {
+            get {
+                return ResourceManager.GetString("ErrorTextHeader", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to https://www.calbelia.com/legal/eula.
         /// </summary>
         public static string EulaURL {
             get {
                 return ResourceManager.GetString("EulaURL", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to No, thanks.
+        /// </summary>
+        public static string HelpUsNoThanksButton {
+            get {
+                return ResourceManager.GetString("HelpUsNoThanksButton", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to May the app send anonymous usage data? Nothing that identifies you or your files is sent..
+        /// </summary>
+        public static string HelpUsTextBody {
+            get {
+                return ResourceManager.GetString("HelpUsTextBody", resourceCulture);
             }
         }
         
@@ -102,11 +174,65 @@ namespace QuaroLix.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Help us improve.
+        /// </summary>
+        public static string HelpUsTextHeader {
+            get {
+                return ResourceManager.GetString("HelpUsTextHeader", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Yes, share.
+        /// </summary>
+        public static string HelpUsYesShareButton {
+            get {
+                return ResourceManager.GetString("HelpUsYesShareButton", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Incompatible format (NTFS).
         /// </summary>
         public static string IncompatibleDrive {
             get {
                 return ResourceManager.GetString("IncompatibleDrive", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The drive is formatted as NTFS. Plug in a drive formatted as FAT32 or exFAT..
+        /// </summary>
+        public static string IncompatibleTextBody {
+            get {
+                return ResourceManager.GetString("IncompatibleTextBody", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to This drive can't be used.
+        /// </summary>
+        public static string IncompatibleTextHeader {
+            get {
+                return ResourceManager.GetString("IncompatibleTextHeader", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Install.
+        /// </summary>
+        public static string InstallButton {
+            get {
+                return ResourceManager.GetString("InstallButton", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Installation failed.
+        /// </summary>
+        public static string InstallationFailedHeader {
+            get {
+                return ResourceManager.GetString("InstallationFailedHeader", resourceCulture);
             }
         }
         
@@ -120,11 +246,92 @@ namespace QuaroLix.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Keep the drive plugged in until this has finished..
+        /// </summary>
+        public static string InstallingTextFooter {
+            get {
+                return ResourceManager.GetString("InstallingTextFooter", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Installing.
+        /// </summary>
+        public static string InstallingTextHeaderInstall {
+            get {
+                return ResourceManager.GetString("InstallingTextHeaderInstall", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Updating.
+        /// </summary>
+        public static string InstallingTextHeaderUpdate {
+            get {
+                return ResourceManager.GetString("InstallingTextHeaderUpdate", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to By continuing you accept the &lt;highlight&gt;license agreement&lt;highlight/&gt;..
         /// </summary>
         public static string LetStartTextFooter {
             get {
                 return ResourceManager.GetString("LetStartTextFooter", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The app will be downloaded and copied to your USB drive..
+        /// </summary>
+        public static string LetsDoItTextBody {
+            get {
+                return ResourceManager.GetString("LetsDoItTextBody", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Keep the drive plugged in until the installation has finished..
+        /// </summary>
+        public static string LetsDoItTextFooter {
+            get {
+                return ResourceManager.GetString("LetsDoItTextFooter", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Ready to install.
+        /// </summary>
+        public static string LetsDoItTextHeader {
+            get {
+                return ResourceManager.GetString("LetsDoItTextHeader", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Let's start.
+        /// </summary>
+        public static string LetsStartButton {
+            get {
+                return ResourceManager.GetString("LetsStartButton", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to This wizard downloads the app for Windows and Mac and copies both to a USB drive..
+        /// </summary>
+        public static string LetsStartTextBody {
+            get {
+                return ResourceManager.GetString("LetsStartTextBody", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Put the presentation app on your USB drive.
+        /// </summary>
+        public static string LetsStartTextHeader {
+            get {
+                return ResourceManager.GetString("LetsStartTextHeader", resourceCulture);
             }
         }
         
@@ -147,11 +354,56 @@ namespace QuaroLix.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to No USB drive found.
+        /// </summary>
+        public static string NotFoundTextHeader {
+            get {
+                return ResourceManager.GetString("NotFoundTextHeader", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to OK.
+        /// </summary>
+        public static string OkButton {
+            get {
+                return ResourceManager.GetString("OkButton", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to https://www.calbelia.com/legal/privacy.
         /// </summary>
         public static string PrivacyPolicyURL {
             get {
                 return ResourceManager.GetString("PrivacyPolicyURL", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Try again.
+        /// </summary>
+        public static string RetryButton {
+            get {
+                return ResourceManager.GetString("RetryButton", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to &lt;.
+        /// </summary>
+        public static string ScrollLeftButton {
+            get {
+                return ResourceManager.GetString("ScrollLeftButton", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to &gt;.
+        /// </summary>
+        public static string ScrollRightButton {
+            get {
+                return ResourceManager.GetString("ScrollRightButton", resourceCulture);
             }
         }
         
@@ -165,6 +417,15 @@ namespace QuaroLix.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to The drive has less than 50 MB of free space..
+        /// </summary>
+        public static string StorageFullTextBody {
+            get {
+                return ResourceManager.GetString("StorageFullTextBody", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Free up at least &lt;highlight&gt;50 MB&lt;highlight/&gt; on the drive, then plug it in again..
         /// </summary>
         public static string StorageFullTextFooter {
@@ -174,11 +435,56 @@ namespace QuaroLix.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Not enough free space.
+        /// </summary>
+        public static string StorageFullTextHeader {
+            get {
+                return ResourceManager.GetString("StorageFullTextHeader", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The app is now on your USB drive..
+        /// </summary>
+        public static string SuccessInstallBody {
+            get {
+                return ResourceManager.GetString("SuccessInstallBody", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to All done.
+        /// </summary>
+        public static string SuccessInstallHeader {
+            get {
+                return ResourceManager.GetString("SuccessInstallHeader", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Update complete.
+        /// </summary>
+        public static string SuccessUpdateHeader {
+            get {
+                return ResourceManager.GetString("SuccessUpdateHeader", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to The update did not finish. Try again later, or &lt;highlight&gt;contact customer support&lt;highlight/&gt;..
         /// </summary>
         public static string UpdateFailedTextBody {
             get {
                 return ResourceManager.GetString("UpdateFailedTextBody", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Update failed.
+        /// </summary>
+        public static string UpdatingFailedHeader {
+            get {
+                return ResourceManager.GetString("UpdatingFailedHeader", resourceCulture);
             }
         }
     }
