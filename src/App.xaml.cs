@@ -11,6 +11,9 @@ using log4net;
 
 using QuaroLix.Util;
 
+// log4net reads its section of QuaroLix.exe.config when the first logger (App.Log) is created.
+[assembly: log4net.Config.XmlConfigurator]
+
 namespace QuaroLix
 {
     public partial class App : Application
@@ -161,6 +164,7 @@ namespace QuaroLix
                 if (string.IsNullOrEmpty(installPath))
                 {
                     MessageBox.Show("Missing required paramter 'installpath'", "GarlanixPresentationLite Uppdate", MessageBoxButton.OK, MessageBoxImage.Hand);
+                    Shutdown();
                     return;
                 }
                 // SilentInstall is async void, so Startup returns at its first await. Later

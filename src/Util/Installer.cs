@@ -45,6 +45,10 @@ namespace QuaroLix.Util
 
             filesExtracted++;
 
+            // A silent update has no view model; App counts its own percentage.
+            if (MainVM == null)
+                return;
+
             if (downloadProgress == 0)
             {
                 downloadProgress = MainVM.PercentageProgress;

@@ -1116,6 +1116,8 @@ namespace QuaroLix.ViewModel
         {
             App.Log.Info("DownloadInstallationPackage just before the start");
             Downloader downloader = new Downloader();
+            downloader.appVersion = ((App)Application.Current).appVersion;
+            downloader.prodVersion = ((App)Application.Current).prodVersion;
             // Task.Run keeps the blocking download off the UI thread.
             bool result = await Task.Run(() => downloader.Download());
             App.Log.Info("DownloadInstallationPackage result=" + result);
