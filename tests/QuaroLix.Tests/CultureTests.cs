@@ -16,6 +16,12 @@ namespace QuaroLix.Tests
             CultureHelper.Instance.SetCulture("FR");
             var one = CultureHelper.Instance.CultureObject;
             Assert.Equal(("fr-fr", "fr", "fr"), (one.FullNameCode, one.LanguageCode, one.CultureCode));
+
+            // Any other form keeps what the UI culture gave.
+            var fromUi = new CultureObject();
+            CultureHelper.Instance.SetCulture("zh-Hant-TW");
+            var three = CultureHelper.Instance.CultureObject;
+            Assert.Equal((fromUi.FullNameCode, fromUi.LanguageCode), (three.FullNameCode, three.LanguageCode));
         }
 
         [Fact]
