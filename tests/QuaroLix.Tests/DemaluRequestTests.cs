@@ -5,46 +5,29 @@ namespace QuaroLix.Tests
 {
     public class DemaluRequestTests
     {
-        // Filled as Downloader.InitializeRequestInfo fills the two requests.
-        private static RequestInfo WinPack(string appVersion, string osFlag)
+        // Filled as Downloader.InitializeRequestInfo fills the Windows and the Mac request.
+        private static RequestInfo Request(string applicationName, string productName, string version, string osFlag)
         {
             return new RequestInfo
             {
                 ServerHost = "updates.example",
-                ApplicationName = "logipresentationlite",
-                ApplicationVersion = appVersion,
+                ApplicationName = applicationName,
+                ApplicationVersion = version,
                 Brand = "calbelia",
                 BusinessUnit = "controldevices",
-                ProductName = "logilitewinpackage",
-                ProductVersion = appVersion,
+                ProductName = productName,
+                ProductVersion = version,
                 ProductExtension = "zip",
                 OsBit = "64",
                 OsFlag = osFlag
             };
         }
 
-        private static RequestInfo MacPack(string appVersion)
-        {
-            return new RequestInfo
-            {
-                ServerHost = "updates.example",
-                ApplicationName = "logipresenterlite",
-                ApplicationVersion = appVersion,
-                Brand = "calbelia",
-                BusinessUnit = "controldevices",
-                ProductName = "logilitemacpackage",
-                ProductVersion = appVersion,
-                ProductExtension = "zip",
-                OsBit = "64",
-                OsFlag = "10.14.5"
-            };
-        }
-
         [Fact]
         public void DownloadLocations_AreTheLowerCasedPackagePaths()
         {
-            var win = new DemaluRequest(WinPack("2.11-0", "_W7"));
-            var mac = new DemaluRequest(MacPack("2.11-0"));
+            var win = new DemaluRequest(Request("logipresentationlite", "logilitewinpackage", "2.11-0", "_W7"));
+            var mac = new DemaluRequest(Request("logipresenterlite", "logilitemacpackage", "2.11-0", "10.14.5"));
 
             Assert.True(win.IsValid());
             Assert.True(mac.IsValid());
@@ -57,7 +40,7 @@ namespace QuaroLix.Tests
         [Fact]
         public void IsValid_IsFalseWhenAFieldIsMissing()
         {
-            var info = WinPack("2.10-0", "w10");
+            var info = Request("logipresentationlite", "logilitewinpackage", "2.10-0", "w10");
             info.OsFlag = "";
 
             Assert.False(new DemaluRequest(info).IsValid());
