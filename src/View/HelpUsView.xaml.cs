@@ -117,10 +117,10 @@ namespace QuaroLix.View
         private void tb_MouseDown(object sender, MouseButtonEventArgs e)
         {
             var converterClass = new LocalizationRegionConverter();
-            var url = Properties.Resources.PrivacyPolicyURL;
-            if (!string.IsNullOrWhiteSpace(url))
+            var url = converterClass.Convert(null, typeof(string), Properties.Resources.PrivacyPolicyURL, null);
+            if (!string.IsNullOrWhiteSpace(url.ToString()))
             {
-                System.Diagnostics.Process.Start(url);
+                System.Diagnostics.Process.Start(url.ToString());
             }
             e.Handled = true;
         }
