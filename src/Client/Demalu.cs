@@ -30,7 +30,7 @@ namespace QuaroLix.Client
 		/// <returns></returns>
 		public async Task<bool> DownloadAsync(string server, string param, string fileName)
 		{
-			int result = await GetAsync("http://" + server + "/", param, fileName);
+			int result = await GetAsync("https://" + server + "/", param, fileName);
 
 			if (result == 200)
 				return true;
@@ -128,12 +128,15 @@ namespace QuaroLix.Client
 				if (e is WebException)
 				{
 					App.Log.Warn("Downloading packages: WebException occured: " + e.Message);
+					var webException = (WebException)e;
+					http = webException.Response as HttpWebResponse;
 					if (http != null)
 					{
-						var webException = (WebException)e;
-						http = webException.Response as HttpWebResponse;
-						App.Log.Warn("Downloading packages: WebException status code" + (int)http.StatusCode);
-						return (int)http.StatusCode;
+						using (http)
+						{
+							App.Log.Warn("Downloading packages: WebException status code" + (int)http.StatusCode);
+							return (int)http.StatusCode;
+						}
 					}
 					else
 					{

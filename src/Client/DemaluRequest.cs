@@ -91,7 +91,7 @@ namespace QuaroLix.Client
 				this.RequestInfo.BusinessUnit,
 				this.RequestInfo.ApplicationName,
 				this.RequestInfo.ApplicationVersion,
-				this.RequestInfo.ApplicationName,
+				this.RequestInfo.ProductName,
 				this.RequestInfo.ProductVersion,
 				this.RequestInfo.OsFlag,
 				this.RequestInfo.OsBit,

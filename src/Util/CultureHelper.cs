@@ -23,11 +23,9 @@ namespace QuaroLix.Util
                         if (instance == null)
                         {
                             instance = new CultureHelper();
+                            // Seeds the culture from the thread's current UI culture, once.
+                            curCulture = new CultureObject();
                         }
-
-                        // This runs only when the instance was null at the outer check. It seeds
-                        // the culture from the thread's current UI culture.
-                        curCulture = new CultureObject();
                     }
                 }
 

@@ -90,9 +90,8 @@ namespace QuaroLix.Util
         private static string GetOsName()
         {
             var os = Environment.OSVersion;
-            RegistryKey osRegKey = Registry.LocalMachine.OpenSubKey(
-                    @"SOFTWARE\Microsoft\Windows NT\CurrentVersion");
-
+            using (RegistryKey osRegKey = Registry.LocalMachine.OpenSubKey(
+                    @"SOFTWARE\Microsoft\Windows NT\CurrentVersion"))
             if (osRegKey != null)
             {
                 var productName = (string)osRegKey.GetValue("ProductName");

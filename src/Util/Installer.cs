@@ -173,7 +173,7 @@ namespace QuaroLix.Util
                 string jsonPath = DestinationRootPath + "GarlanixPresentation\\Software\\Windows\\settings.json";
                 string JSONtxt = File.ReadAllText(jsonPath);
                 Regex.Unescape(JSONtxt);
-                JObject jsonData = JObject.Parse(Regex.Unescape(JSONtxt));
+                JObject jsonData = JObject.Parse(JSONtxt);
 
                 JArray useroptionObjectList = (JArray)jsonData["useroptions"]["useroption"];
                 // Only the first entry named collectAnonymousData is changed, and its value is
@@ -216,7 +216,7 @@ namespace QuaroLix.Util
             // the caller.
             string JSONtxt = File.ReadAllText(jsonPath);
             Regex.Unescape(JSONtxt);
-            JObject jsonData = JObject.Parse(Regex.Unescape(JSONtxt));
+            JObject jsonData = JObject.Parse(JSONtxt);
 
             // A missing device key gives null, and PatchHoldNextButtonTask then throws
             // NullReferenceException.
@@ -304,6 +304,7 @@ namespace QuaroLix.Util
                         App.Log.Error("CheckRunedProcess error occured" + ex.Message);
                         //Catch all exception because depend on OS version to got allow for access this part
                     }
+                    process.Dispose();
                 }
             }
             return isIncludeIntallPath;
@@ -467,9 +468,11 @@ namespace QuaroLix.Util
                 // Opens the named event, or creates it if absent. Manual reset keeps it signaled
                 // for every waiter. Failures in the Global namespace, such as access denied, are
                 // only logged.
-                EventWaitHandle eventHandle = new EventWaitHandle(false, EventResetMode.ManualReset, eventName);
-                App.Log.Info("Send shutdown event: " + eventName);
-                eventHandle.Set();
+                using (EventWaitHandle eventHandle = new EventWaitHandle(false, EventResetMode.ManualReset, eventName))
+                {
+                    App.Log.Info("Send shutdown event: " + eventName);
+                    eventHandle.Set();
+                }
             }
             catch (Exception ex)
             {

@@ -41,6 +41,10 @@ namespace QuaroLix.Util
                         foundChild = (T)child;
                         break;
                     }
+
+                    // A T of another name may still hold the named one.
+                    foundChild = FindChild<T>(child, childName);
+                    if (foundChild != null) break;
                 }
                 else
                 {

@@ -1434,7 +1434,7 @@ namespace QuaroLix.ViewModel
             int numberOfPages = DiskItems.Count/3;
             int remainder = DiskItems.Count%3;
 
-            if (remainder != 0)
+            if (remainder != 0 && numberOfPages > 0)
             {
                 PageItems.Add(new PageDotItem());
             }
@@ -1489,6 +1489,8 @@ namespace QuaroLix.ViewModel
         /// </summary>
         private void RegisterManagementEventWatching()
         {   
+            _UsbDriveWatcher?.Stop();
+            _UsbDriveWatcher?.Dispose();
             _UsbDriveWatcher = new ManagementEventWatcher();
             var query = new WqlEventQuery("SELECT * FROM Win32_VolumeChangeEvent");
             _UsbDriveWatcher.EventArrived += new EventArrivedEventHandler(_usbDriveWatcher_EventArrived);

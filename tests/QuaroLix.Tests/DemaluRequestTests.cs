@@ -33,7 +33,7 @@ namespace QuaroLix.Tests
             Assert.True(mac.IsValid());
             Assert.Equal("calbelia/controldevices/logipresentationlite/2.11-0/logilitewinpackage/2.11-0/_w7/64/logilitewinpackage.zip",
                 win.CreateDownloadLocationWinPack());
-            Assert.Equal("calbelia/controldevices/logipresenterlite/2.11-0/logipresenterlite/2.11-0/10.14.5/64/logilitemacpackage.zip",
+            Assert.Equal("calbelia/controldevices/logipresenterlite/2.11-0/logilitemacpackage/2.11-0/10.14.5/64/logilitemacpackage.zip",
                 mac.CreateDownloadLocationMacPack());
         }
 
