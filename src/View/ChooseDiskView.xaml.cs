@@ -164,8 +164,8 @@ namespace QuaroLix.View
         }
 
         /// <summary>
-        /// Builds the body from the NotFoundTextBody resource. Inlines are cleared first, so text
-        /// with no opening highlight tag leaves the block empty.
+        /// Builds the body from the NotFoundTextBody resource. Inlines are cleared first, and text
+        /// with no opening highlight tag is shown plain.
         /// </summary>
         private void OnContentRendered()
         {
@@ -185,8 +185,9 @@ namespace QuaroLix.View
                     {
                         if (str.Contains("<highlight>"))
                         {
+                            tb.Inlines.Add(new Run(str.Remove(str.IndexOf("<highlight>"))));
                             TextBlock tb1 = new TextBlock();
-                            tb1.Inlines.Add(new Run(str.Replace("<highlight>", "")) { FontWeight = FontWeights.Bold, Foreground = FindResource("ElectricoBrush") as Brush });
+                            tb1.Inlines.Add(new Run(str.Substring(str.IndexOf("<highlight>") + "<highlight>".Length)) { FontWeight = FontWeights.Bold, Foreground = FindResource("ElectricoBrush") as Brush });
                             tb1.TextWrapping = TextWrapping.Wrap;
                             tb.Inlines.Add(tb1);
                         }
@@ -199,16 +200,17 @@ namespace QuaroLix.View
 
                 else
                 {
-                    // Pieces are split on the opening tag; a piece holding the closing tag is
-                    // drawn bold with that tag removed.
+                    // Pieces are split on the opening tag; in a piece holding the closing tag, the
+                    // text before that tag is drawn bold and the text after it plain.
                     foreach (string str in splittedString)
                     {
                         if (str.Contains("<highlight/>"))
                         {
                             TextBlock tb1 = new TextBlock();
-                            tb1.Inlines.Add(new Run(str.Replace("<highlight/>", "")) { FontWeight = FontWeights.Bold, Foreground = FindResource("ElectricoBrush") as Brush });
+                            tb1.Inlines.Add(new Run(str.Remove(str.IndexOf("<highlight/>"))) { FontWeight = FontWeights.Bold, Foreground = FindResource("ElectricoBrush") as Brush });
                             tb1.TextWrapping = TextWrapping.Wrap;
                             tb.Inlines.Add(tb1);
+                            tb.Inlines.Add(new Run(str.Substring(str.IndexOf("<highlight/>") + "<highlight/>".Length)));
                         }
                         else
                         {
@@ -216,6 +218,10 @@ namespace QuaroLix.View
                         }
                     }
                 }
+            }
+            else
+            {
+                tb.Inlines.Add(new Run(text));
             }
         }
     }

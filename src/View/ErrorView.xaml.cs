@@ -74,8 +74,9 @@ namespace QuaroLix.View
                     {
                         if (str.Contains("<highlight>"))
                         {
+                            tb.Inlines.Add(new Run(str.Remove(str.IndexOf("<highlight>"))));
                             TextBlock textBox = new TextBlock();
-                            textBox.Inlines.Add(new Run(str.Replace("<highlight>", "")) { FontWeight = FontWeights.Bold, Cursor = Cursors.Hand, Foreground = FindResource("ElectricoBrush") as Brush });
+                            textBox.Inlines.Add(new Run(str.Substring(str.IndexOf("<highlight>") + "<highlight>".Length)) { FontWeight = FontWeights.Bold, Cursor = Cursors.Hand, Foreground = FindResource("ElectricoBrush") as Brush });
                             // Every highlighted piece gets this handler, so all of them open the
                             // same URL.
                             textBox.MouseDown += tb_MouseDown;
@@ -96,10 +97,11 @@ namespace QuaroLix.View
                         if (str.Contains("<highlight/>"))
                         {
                             TextBlock tb1 = new TextBlock();
-                            tb1.Inlines.Add(new Run(str.Replace("<highlight/>", "")) { FontWeight = FontWeights.Bold, Cursor = Cursors.Hand, Foreground = FindResource("ElectricoBrush") as Brush });
+                            tb1.Inlines.Add(new Run(str.Remove(str.IndexOf("<highlight/>"))) { FontWeight = FontWeights.Bold, Cursor = Cursors.Hand, Foreground = FindResource("ElectricoBrush") as Brush });
                             tb1.MouseDown += tb_MouseDown;
                             tb1.TextWrapping = TextWrapping.Wrap;
                             tb.Inlines.Add(tb1);
+                            tb.Inlines.Add(new Run(str.Substring(str.IndexOf("<highlight/>") + "<highlight/>".Length)));
                         }
                         else
                         {
@@ -107,6 +109,10 @@ namespace QuaroLix.View
                         }
                     }
                 }
+            }
+            else
+            {
+                tb.Inlines.Add(new Run(text));
             }
 
         }

@@ -46,8 +46,8 @@ namespace QuaroLix.View
             }
             var textBlock = UIHelper.FindChild<TextBlock>(this, "HelpUsText_Footer");
             // Loaded can fire again when the control re-enters the tree, so old inlines are
-            // dropped first to avoid duplicates. If there is no opening marker, the footer stays
-            // empty.
+            // dropped first to avoid duplicates. If there is no opening marker, the footer is
+            // plain text.
             textBlock.Inlines.Clear();
             if (textLink.Contains("<highlight>"))
             {
@@ -62,10 +62,11 @@ namespace QuaroLix.View
                     {
                         if (item.Contains("<highlight>"))
                         {
+                            textBlock.Inlines.Add(new Run(item.Remove(item.IndexOf("<highlight>"))));
                             TextBlock tb = new TextBlock();
                             // FindResource throws if "ElectricoBrush" cannot be reached from this
                             // control.
-                            tb.Inlines.Add(new Run(item.Replace("<highlight>", ""))
+                            tb.Inlines.Add(new Run(item.Substring(item.IndexOf("<highlight>") + "<highlight>".Length))
                             {
                                 FontWeight = FontWeights.Bold,
                                 Cursor = Cursors.Hand,
@@ -83,7 +84,8 @@ namespace QuaroLix.View
                 }
                 else
                 {
-                    // Each piece after an opening marker becomes one link. "See
+                    // In each piece after an opening marker, the text up to the closing marker
+                    // becomes one link. "See
                     // <highlight>Terms<highlight/>" gives "See " as plain text and "Terms" in
                     // bold.
                     foreach (var item in arrayNoHighlightList1)
@@ -91,7 +93,7 @@ namespace QuaroLix.View
                         if (item.Contains("<highlight/>"))
                         {
                             TextBlock tb = new TextBlock();
-                            tb.Inlines.Add(new Run(item.Replace("<highlight/>", ""))
+                            tb.Inlines.Add(new Run(item.Remove(item.IndexOf("<highlight/>")))
                             {
                                 FontWeight = FontWeights.Bold,
                                 Cursor = Cursors.Hand,
@@ -100,6 +102,7 @@ namespace QuaroLix.View
                             tb.MouseDown += tb_MouseDown;
                             tb.TextWrapping = TextWrapping.Wrap;
                             textBlock.Inlines.Add(tb);
+                            textBlock.Inlines.Add(new Run(item.Substring(item.IndexOf("<highlight/>") + "<highlight/>".Length)));
                         }
                         else
                         {
@@ -107,6 +110,10 @@ namespace QuaroLix.View
                         }
                     }
                 }
+            }
+            else
+            {
+                textBlock.Inlines.Add(new Run(textLink));
             }
         }
 

@@ -50,14 +50,14 @@ namespace QuaroLix.View
             string textContent = Properties.Resources.ErrorTextFooter;
             var textBlock = UIHelper.FindChild<TextBlock>(this, "IncompatibleText_Footer");
             // Clearing first stops repeated Loaded events from adding the text twice. If there is
-            // no opening marker, the footer stays blank.
+            // no opening marker, the footer is plain text.
             textBlock.Inlines.Clear();
             if (textContent.Contains("<highlight>"))
             {
                 var arrayNoHighlightList1 = textContent.Split(new string[] { "<highlight>" }, System.StringSplitOptions.None);
                 // A leading link leaves an empty first piece. The text is then split again on the
-                // closing marker, and each piece that still holds the opening marker becomes a
-                // link.
+                // closing marker, and in each piece that still holds the opening marker, the text
+                // after it becomes a link.
                 if (arrayNoHighlightList1[0] == "")
                 {
                     var arrayNoHighlightList2 = textContent.Split(new string[] { "<highlight/>" }, System.StringSplitOptions.None);
@@ -65,10 +65,11 @@ namespace QuaroLix.View
                     {
                         if (item.Contains("<highlight>"))
                         {
+                            textBlock.Inlines.Add(new Run(item.Remove(item.IndexOf("<highlight>"))));
                             TextBlock tb = new TextBlock();
                             // FindResource throws if "ElectricoBrush" cannot be reached from this
                             // control.
-                            tb.Inlines.Add(new Run(item.Replace("<highlight>", ""))
+                            tb.Inlines.Add(new Run(item.Substring(item.IndexOf("<highlight>") + "<highlight>".Length))
                             {
                                 FontWeight = FontWeights.Bold,
                                 Cursor = Cursors.Hand,
@@ -86,14 +87,14 @@ namespace QuaroLix.View
                 }
                 else
                 {
-                    // Each piece after an opening marker is rendered as one bold link with the
-                    // closing marker removed.
+                    // In each piece after an opening marker, the text before the closing marker is
+                    // rendered as one bold link and the text after it as plain text.
                     foreach (var item in arrayNoHighlightList1)
                     {
                         if (item.Contains("<highlight/>"))
                         {
                             TextBlock tb = new TextBlock();
-                            tb.Inlines.Add(new Run(item.Replace("<highlight/>", ""))
+                            tb.Inlines.Add(new Run(item.Remove(item.IndexOf("<highlight/>")))
                             {
                                 FontWeight = FontWeights.Bold,
                                 Cursor = Cursors.Hand,
@@ -102,6 +103,7 @@ namespace QuaroLix.View
                             tb.MouseDown += tb_MouseDown;
                             tb.TextWrapping = TextWrapping.Wrap;
                             textBlock.Inlines.Add(tb);
+                            textBlock.Inlines.Add(new Run(item.Substring(item.IndexOf("<highlight/>") + "<highlight/>".Length)));
                         }
                         else
                         {
@@ -109,6 +111,10 @@ namespace QuaroLix.View
                         }
                     }
                 }
+            }
+            else
+            {
+                textBlock.Inlines.Add(new Run(textContent));
             }
         }
 

@@ -54,7 +54,7 @@ namespace QuaroLix.View
             }
 
             // Clearing first stops repeated Loaded events from adding the text twice. If there is
-            // no opening marker, the body stays blank.
+            // no opening marker, the body is plain text.
             textBlock.Inlines.Clear();
             if (textContent.Contains("<highlight>"))
             {
@@ -69,10 +69,11 @@ namespace QuaroLix.View
                     {
                         if (item.Contains("<highlight>"))
                         {
+                            textBlock.Inlines.Add(new Run(item.Remove(item.IndexOf("<highlight>"))));
                             TextBlock tb = new TextBlock();
                             // The link is bold with a hand cursor. FindResource throws if
                             // "ElectricoBrush" cannot be reached from this control.
-                            tb.Inlines.Add(new Run(item.Replace("<highlight>", ""))
+                            tb.Inlines.Add(new Run(item.Substring(item.IndexOf("<highlight>") + "<highlight>".Length))
                             {
                                 FontWeight = FontWeights.Bold,
                                 Cursor = Cursors.Hand,
@@ -90,14 +91,14 @@ namespace QuaroLix.View
                 }
                 else
                 {
-                    // Each piece after an opening marker becomes one bold link, with the closing
-                    // marker removed.
+                    // In each piece after an opening marker, the text before the closing marker
+                    // becomes one bold link and the text after it plain text.
                     foreach (var item in arrayNoHighlightList1)
                     {
                         if (item.Contains("<highlight/>"))
                         {
                             TextBlock tb = new TextBlock();
-                            tb.Inlines.Add(new Run(item.Replace("<highlight/>", ""))
+                            tb.Inlines.Add(new Run(item.Remove(item.IndexOf("<highlight/>")))
                             {
                                 FontWeight = FontWeights.Bold,
                                 Cursor = Cursors.Hand,
@@ -106,6 +107,7 @@ namespace QuaroLix.View
                             tb.MouseDown += tb_MouseDown;
                             tb.TextWrapping = TextWrapping.Wrap;
                             textBlock.Inlines.Add(tb);
+                            textBlock.Inlines.Add(new Run(item.Substring(item.IndexOf("<highlight/>") + "<highlight/>".Length)));
                         }
                         else
                         {
@@ -113,6 +115,10 @@ namespace QuaroLix.View
                         }
                     }
                 }
+            }
+            else
+            {
+                textBlock.Inlines.Add(new Run(textContent));
             }
         }
 

@@ -93,6 +93,9 @@ namespace QuaroLix.View
             // exactly.
             ellipseResizeTimer.Interval = new TimeSpan(0, 0, 0, 0, 1);         //1 millisec
             ellipseResizeTimer.Start();
+            // The timer runs only while the view is in the tree.
+            Loaded += (s, e) => ellipseResizeTimer.Start();
+            Unloaded += (s, e) => ellipseResizeTimer.Stop();
         }
         private void InitialViewItemsPosition()
         {

@@ -39,7 +39,7 @@ namespace QuaroLix.View
             string textLink = Properties.Resources.LetStartTextFooter;
             var textBlock = QuaroLix.Util.UIHelper.FindChild<TextBlock>(this, "TextLinkFooter");
             // Clearing first stops repeated Loaded events from adding the text twice. If there is
-            // no opening marker, the footer stays blank.
+            // no opening marker, the footer is plain text.
             textBlock.Inlines.Clear();
             if (textLink.Contains("<highlight>"))
             {
@@ -54,10 +54,11 @@ namespace QuaroLix.View
                     {
                         if (item.Contains("<highlight>"))
                         {
+                            textBlock.Inlines.Add(new Run(item.Remove(item.IndexOf("<highlight>"))));
                             TextBlock tb = new TextBlock();
                             // FindResource throws if "ElectricoBrush" cannot be reached from this
                             // control.
-                            tb.Inlines.Add(new Run(item.Replace("<highlight>", ""))
+                            tb.Inlines.Add(new Run(item.Substring(item.IndexOf("<highlight>") + "<highlight>".Length))
                             {
                                 FontWeight = FontWeights.Bold,
                                 Cursor = Cursors.Hand,
@@ -75,14 +76,14 @@ namespace QuaroLix.View
                 }
                 else
                 {
-                    // Each piece after an opening marker is rendered as one bold link, with the
-                    // closing marker removed.
+                    // In each piece after an opening marker, the text before the closing marker is
+                    // rendered as one bold link and the text after it as plain text.
                     foreach (var item in arrayNoHighlightList1)
                     {
                         if (item.Contains("<highlight/>"))
                         {
                             TextBlock tb = new TextBlock();
-                            tb.Inlines.Add(new Run(item.Replace("<highlight/>", ""))
+                            tb.Inlines.Add(new Run(item.Remove(item.IndexOf("<highlight/>")))
                             {
                                 FontWeight = FontWeights.Bold,
                                 Cursor = Cursors.Hand,
@@ -91,6 +92,7 @@ namespace QuaroLix.View
                             tb.MouseDown += tb_MouseDown;
                             tb.TextWrapping = TextWrapping.Wrap;
                             textBlock.Inlines.Add(tb);
+                            textBlock.Inlines.Add(new Run(item.Substring(item.IndexOf("<highlight/>") + "<highlight/>".Length)));
                         }
                         else
                         {
@@ -98,6 +100,10 @@ namespace QuaroLix.View
                         }
                     }
                 }
+            }
+            else
+            {
+                textBlock.Inlines.Add(new Run(textLink));
             }
         }
 

@@ -82,11 +82,12 @@ namespace QuaroLix.View
                     {
                         if (sm.Contains("<highlight>"))
                         {
+                            textBlock.Inlines.Add(new Run(sm.Remove(sm.IndexOf("<highlight>"))));
                             // A nested TextBlock, unlike a Run, can take its own MouseDown
                             // handler.
                             TextBlock coloredTextBlock = new TextBlock();
 
-                            coloredTextBlock.Inlines.Add(new Run(sm.Replace("<highlight>", ""))
+                            coloredTextBlock.Inlines.Add(new Run(sm.Substring(sm.IndexOf("<highlight>") + "<highlight>".Length))
                             {
                                 FontWeight = FontWeights.Bold,
                                 Cursor = Cursors.Hand,
@@ -114,7 +115,7 @@ namespace QuaroLix.View
                         {
                             TextBlock coloredTextBlock = new TextBlock();
 
-                            coloredTextBlock.Inlines.Add(new Run(ss.Replace("<highlight/>", ""))
+                            coloredTextBlock.Inlines.Add(new Run(ss.Remove(ss.IndexOf("<highlight/>")))
                             {
                                 FontWeight = FontWeights.Bold,
                                 Cursor = Cursors.Hand,
@@ -123,6 +124,7 @@ namespace QuaroLix.View
                             if (isLink) { coloredTextBlock.MouseDown += tb_MouseDown; }
                             coloredTextBlock.TextWrapping = TextWrapping.Wrap;
                             textBlock.Inlines.Add(coloredTextBlock);
+                            textBlock.Inlines.Add(new Run(ss.Substring(ss.IndexOf("<highlight/>") + "<highlight/>".Length)));
                         }
                         else
                         {
@@ -131,6 +133,10 @@ namespace QuaroLix.View
 
                     }
                 }
+            }
+            else
+            {
+                textBlock.Inlines.Add(new Run(stringContent));
             }
         }
         /// <summary>

@@ -58,10 +58,11 @@ namespace QuaroLix.View
                     {
                         if (sm.Contains("<highlight>"))
                         {
+                            textBlock.Inlines.Add(new Run(sm.Remove(sm.IndexOf("<highlight>"))));
                             TextBlock coloredTextBlock = new TextBlock();
 
                             // FindResource throws if "ElectricoBrush" is not in scope.
-                            coloredTextBlock.Inlines.Add(new Run(sm.Replace("<highlight>", ""))
+                            coloredTextBlock.Inlines.Add(new Run(sm.Substring(sm.IndexOf("<highlight>") + "<highlight>".Length))
                             {
                                 FontWeight = FontWeights.Bold,
                                 Foreground = (Brush)FindResource("ElectricoBrush")
@@ -79,21 +80,23 @@ namespace QuaroLix.View
                 }
                 else
                 {
-                    // Pieces after an opening tag carry its closing tag, which is stripped. The
-                    // text before the first tag stays plain.
+                    // Pieces after an opening tag carry its closing tag: the text before it is
+                    // highlighted and the text after it stays plain, as does the text before the
+                    // first tag.
                     foreach (string ss in splitString)
                     {
                         if (ss.Contains("<highlight/>"))
                         {
                             TextBlock coloredTextBlock = new TextBlock();
 
-                            coloredTextBlock.Inlines.Add(new Run(ss.Replace("<highlight/>", ""))
+                            coloredTextBlock.Inlines.Add(new Run(ss.Remove(ss.IndexOf("<highlight/>")))
                             {
                                 FontWeight = FontWeights.Bold,
                                 Foreground = (Brush)FindResource("ElectricoBrush")
                             });
                             coloredTextBlock.TextWrapping = TextWrapping.Wrap;
                             textBlock.Inlines.Add(coloredTextBlock);
+                            textBlock.Inlines.Add(new Run(ss.Substring(ss.IndexOf("<highlight/>") + "<highlight/>".Length)));
                         }
                         else
                         {
@@ -102,6 +105,10 @@ namespace QuaroLix.View
 
                     }
                 }
+            }
+            else
+            {
+                textBlock.Inlines.Add(new Run(stringContent));
             }
         }
     }
