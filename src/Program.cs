@@ -4,6 +4,7 @@ using System.Reflection;
 using System.IO;
 using System.Diagnostics;
 using System.Threading;
+using System.Text.RegularExpressions;
 
 namespace QuaroLix
 {
@@ -21,7 +22,7 @@ namespace QuaroLix
         private static bool hasMutex = false;
 
         [STAThread]
-        static void Main(string[] args)
+        static int Main(string[] args)
         {
             int r = 0;
             Program.SingleInstanceCheck();
@@ -32,6 +33,7 @@ namespace QuaroLix
             // Cleanup runs even when extraction failed, so partly written files are removed as
             // well.
             Program.RemoveTempFiles();
+            return r;
         }
 
         private static void SingleInstanceCheck()
@@ -128,10 +130,12 @@ namespace QuaroLix
             string parameters = string.Empty;
             try
             {
-                // Arguments are joined with a trailing space, so ["/a","/b"] becomes "/a /b ".
+                // Arguments are joined with a trailing space, so ["/a","/b"] becomes "/a /b ". One
+                // with a space, tab or quote is quoted so that the installer reads it back whole.
                 for (int i = 0; i < args.Length; i++)
                 {
-                    parameters += args[i];
+                    parameters += args[i].IndexOfAny(new char[] { ' ', '\t', '"' }) < 0 ? args[i]
+                        : "\"" + Regex.Replace(Regex.Replace(args[i], @"(\\*)""", @"$1$1\"""), @"(\\+)$", "$1$1") + "\"";
                     parameters += " ";
                 }
 
