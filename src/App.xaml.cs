@@ -221,14 +221,14 @@ namespace QuaroLix
                     if (installer.Result)
                     {
                         // When the counter is exactly 100, completion happens at once. Otherwise
-                        // Test waits until it passes 100.
+                        // WaitForCompletion waits until it passes 100.
                         if (number == 100)
                         {
                             InstallComplete();
                         }
                         else
                         {
-                            await Task.Run(Test);
+                            await Task.Run(WaitForCompletion);
                         }
                     }
                     else
@@ -268,7 +268,7 @@ namespace QuaroLix
             return installer.Install();
         }
 
-        private async Task Test()
+        private async Task WaitForCompletion()
         {
             // Loops until the counter has passed 100 and Result is true. At least one 500 ms delay
             // always happens.
@@ -278,8 +278,8 @@ namespace QuaroLix
             }
             while (number <= 100 || !installer.Result);
 
-            // Test runs on a pool thread. InstallComplete shuts the application down, so it is
-            // marshalled back to the UI thread.
+            // WaitForCompletion runs on a pool thread. InstallComplete shuts the application down,
+            // so it is marshalled back to the UI thread.
             await Application.Current.Dispatcher.BeginInvoke(
                 new Action(InstallComplete));
         }

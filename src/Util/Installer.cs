@@ -442,18 +442,18 @@ namespace QuaroLix.Util
             SendShutdownEvent(eventName2);
             int tryCount = 0;
 
-            bool isRuned = CheckRunedProcess();
+            bool isStopped = CheckRunedProcess();
             while (true)
             {
-                if (isRuned || tryCount >= 20)
+                if (isStopped || tryCount >= 20)
                 {
                     break;
                 }
                 tryCount++;
                 Thread.Sleep(500);
-                isRuned = CheckRunedProcess();
+                isStopped = CheckRunedProcess();
             }
-            if (!isRuned)
+            if (!isStopped)
             {
                 return false;
             }

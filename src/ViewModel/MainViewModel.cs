@@ -1190,10 +1190,10 @@ namespace QuaroLix.ViewModel
                     App.Log.Info("Install - just before the start, app has been successfully shut down");
                     // The download runs on a thread pool thread, so the dispatcher timers keep
                     // ticking meanwhile.
-                    var packagesExtract = await DownloadInstallationPackage();
+                    var packagesDownloaded = await DownloadInstallationPackage();
 
                     // Case when packages are downloaded
-                    if (packagesExtract)
+                    if (packagesDownloaded)
                     {
                         App.Log.Info("Install - just before the start, packages has been successfully downloaded, installing");
 
