@@ -80,7 +80,7 @@ namespace QuaroLix
             }
             catch (Exception ex)
             {
-                MessageBox.Show(ex.Message.ToString());
+                MessageBox.Show(ex.Message);
                 return false;
             }
         }
@@ -120,7 +120,7 @@ namespace QuaroLix
             }
             catch (Exception ex)
             {
-                MessageBox.Show(ex.Message.ToString());
+                MessageBox.Show(ex.Message);
                 return false;
             }
         }
@@ -151,10 +151,10 @@ namespace QuaroLix
             }
             catch (Exception ex)
             {
-                MessageBox.Show(ex.Message.ToString());
+                MessageBox.Show(ex.Message);
                 // -1 marks a failure to start or wait, as opposed to an exit code from the
                 // installer.
-                return (-1);
+                return -1;
             }
         }
 
@@ -176,7 +176,7 @@ namespace QuaroLix
             }
             catch (Exception ex)
             {
-                MessageBox.Show(ex.Message.ToString());
+                MessageBox.Show(ex.Message);
                 return false;
             }
         }
@@ -208,7 +208,7 @@ namespace QuaroLix
             }
             catch (Exception ex)
             {
-                MessageBox.Show(ex.Message.ToString());
+                MessageBox.Show(ex.Message);
                 return false;
             }
         }

@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Interop;
 using System.Windows.Media.Imaging;
-using static QuaroLix.Control.AnimatedImage;
 
 namespace QuaroLix.Control
 {

@@ -65,10 +65,8 @@ namespace QuaroLix.Util
             {
                 // The downloads run one after the other. The Mac package is still fetched when the
                 // Windows download fails.
-                var winPack = await this.demaluWinPack.DownloadWinPackageAsync();
-                bool downloadWinPackSuccess = winPack;
-                var macPack = await this.demaluMacPack.DownloadMacPackageAsync();
-                bool downloadMacPackSuccess = macPack;
+                bool downloadWinPackSuccess = await this.demaluWinPack.DownloadWinPackageAsync();
+                bool downloadMacPackSuccess = await this.demaluMacPack.DownloadMacPackageAsync();
                 return downloadWinPackSuccess && downloadMacPackSuccess;
             }
 
@@ -97,8 +95,7 @@ namespace QuaroLix.Util
                 var productName = (string)osRegKey.GetValue("ProductName");
                 if (productName.StartsWith("Windows 10"))
                 {
-                    string buildNumber;
-                    buildNumber = (string)osRegKey.GetValue("CurrentBuild");
+                    string buildNumber = (string)osRegKey.GetValue("CurrentBuild");
 
                     var buildMajor = 0;
                     if(!string.IsNullOrEmpty(buildNumber))

@@ -246,7 +246,7 @@ namespace QuaroLix.Util
             {
                 if (element.Value<string>("id") == "0x1b04") //id for the internal programing function look at keyconfig.txt in settings package for more id
                 {
-                    foreach (JObject control in (IEnumerable<JToken>)element["controlids"]["controlid"])
+                    foreach (JObject control in element["controlids"]["controlid"])
                     {
                         if (control.Value<string>("id") == "0xda") //id for the next button
                         {
@@ -345,7 +345,7 @@ namespace QuaroLix.Util
             {
                 App.Log.Error("GetDesktopAppPath error occured" + ex.Message);
             }
-            App.Log.Info("GetDesktopAppPath path=" + result.ToString());
+            App.Log.Info("GetDesktopAppPath path=" + result);
             return result;
         }
 

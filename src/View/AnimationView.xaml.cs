@@ -48,7 +48,7 @@ namespace QuaroLix.View
             animationCompletedTimer.Stop();
             Storyboard animationCompletedStoryboard = AnimationViewGrid.TryFindResource("AnimationCompletedStoryboard") as Storyboard;
             // If no storyboard with that key is in scope of the grid, nothing happens.
-            if ((null != animationCompletedStoryboard))
+            if (animationCompletedStoryboard != null)
             {
                 animationCompletedStoryboard.Begin();
             }

@@ -43,8 +43,8 @@ namespace QuaroLix.View
         public void UpdateViewItemsPosition()
         {
             // Resize the percentage progress
-            PercentageProgress.Width = 7 * int.Parse(PercentageCount.ToString());
-            PercentageProgress.Height = 7 * int.Parse(PercentageCount.ToString());
+            PercentageProgress.Width = 7 * int.Parse(PercentageCount);
+            PercentageProgress.Height = 7 * int.Parse(PercentageCount);
             double left = (Front_Canvas.ActualWidth - PercentageProgress.Width) / 2;
             Canvas.SetLeft(PercentageProgress, left);
             // Width is used for the vertical offset too, since width and height are always set
