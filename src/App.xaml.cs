@@ -78,28 +78,28 @@ namespace QuaroLix
             // with no '=' throws.
             foreach (string arg in e.Args)
             {
-                if (string.Equals(arg, "silent"))
+                if (string.Equals(arg, Constants.SilentMode))
                 {
                     isSilentMode = true;
                 }
-                if (string.Equals(arg, "export"))
+                if (string.Equals(arg, Constants.ExportMode))
                 {
                     isExportMode = true;
                 }
-                if (string.Equals(arg, "test"))
+                if (string.Equals(arg, Constants.TestMode))
                 {
                     IsTestMode = true;
                 }
-                if (string.Equals(arg, "update"))
+                if (string.Equals(arg, Constants.UpdateMode))
                 {
                     isUpdateMode = true;
                 }
 
-                if (arg.StartsWith("installpath"))
+                if (arg.StartsWith(Constants.InstallPath))
                 {
                     installPath = arg.Split('=')[1];
                 }
-                if (arg.StartsWith("appversion"))
+                if (arg.StartsWith(Constants.AppVersion))
                 {
                     // prodVersion follows appversion, so the downloader gets the same value in
                     // both fields whenever appversion is passed.
@@ -118,10 +118,10 @@ namespace QuaroLix
             // The mutex is created already owned and kept in a field, so it stays referenced while
             // the app runs. A second instance gets hasMutex false and exits before any window or
             // install starts.
-            appMutex = new Mutex(true, "GarlanixLiteInstallerUI", out hasMutex);
+            appMutex = new Mutex(true, Constants.MUTEX_NAME, out hasMutex);
             if (!hasMutex)
             {
-                Log.Info(string.Format("Mutex '{0}' already exists - exiting", "GarlanixLiteInstallerUI"));
+                Log.Info(string.Format("Mutex '{0}' already exists - exiting", Constants.MUTEX_NAME));
                 Shutdown();
                 return;
             }

@@ -108,7 +108,7 @@ namespace QuaroLix.Client
 				var req = (HttpWebRequest)WebRequest.Create(uri);
 				//gzip化されてるからUnzipする
 				req.AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate;
-				req.UserAgent = "Demalu";
+				req.UserAgent = Constants.UserAgent;
 				//ファイルが見つからない場合は例外が発生するので、それを弾く。
 				http = (HttpWebResponse)await req.GetResponseAsync();
 

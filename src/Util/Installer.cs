@@ -80,12 +80,12 @@ namespace QuaroLix.Util
                     filesExtracted = 0;
 
                     zip1.ExtractProgress += new EventHandler<ExtractProgressEventArgs>(zip_ExtractProgress);
-                    zip1.ExtractAll(this.DestinationRootPath + "GarlanixPresentation", ExtractExistingFileAction.OverwriteSilently);
+                    zip1.ExtractAll(this.DestinationRootPath + Constants.GarlanixPresentationFolder, ExtractExistingFileAction.OverwriteSilently);
 
                     zip2.ExtractProgress += new EventHandler<ExtractProgressEventArgs>(zip_ExtractProgress);
                     // Same target folder as the Windows package. Entries with the same path
                     // overwrite what zip1 wrote.
-                    zip2.ExtractAll(this.DestinationRootPath + "GarlanixPresentation", ExtractExistingFileAction.OverwriteSilently);
+                    zip2.ExtractAll(this.DestinationRootPath + Constants.GarlanixPresentationFolder, ExtractExistingFileAction.OverwriteSilently);
                 }
 
                 Result = true;
@@ -134,9 +134,9 @@ namespace QuaroLix.Util
             // folder. BackupConfig and RestoreConfigFtomBackup use the same pair of folders.
             if (((App)Application.Current).isExportMode)
             {
-                string appTempFolder = Path.Combine(Path.GetTempPath(), "QuaroLix"); //Other place for Source in Export mode
-                if (File.Exists(Path.Combine(appTempFolder, "GarlanixPresentation.zip")) &&
-                    File.Exists(Path.Combine(appTempFolder, "GarlanixPresentationMac.zip")))
+                string appTempFolder = Path.Combine(Path.GetTempPath(), Constants.QuaroLix); //Other place for Source in Export mode
+                if (File.Exists(Path.Combine(appTempFolder, Constants.GarlanixPresentationWinPackageName)) &&
+                    File.Exists(Path.Combine(appTempFolder, Constants.GarlanixPresentationMacPackageName)))
                 {
                     return true;
                 }
@@ -144,8 +144,8 @@ namespace QuaroLix.Util
             else
             {
                 string appFolder = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location); //Just use location where installer-App is
-                if (File.Exists(Path.Combine(appFolder, "GarlanixPresentation.zip")) &&
-                    File.Exists(Path.Combine(appFolder, "GarlanixPresentationMac.zip")))
+                if (File.Exists(Path.Combine(appFolder, Constants.GarlanixPresentationWinPackageName)) &&
+                    File.Exists(Path.Combine(appFolder, Constants.GarlanixPresentationMacPackageName)))
                 {
                     return true;
                 }
@@ -360,10 +360,10 @@ namespace QuaroLix.Util
             {
                 foreach (var file in new DirectoryInfo(SourcePath).GetFiles())
                 {
-                    if (file.Name == "settings.json")
+                    if (file.Name == Constants.SettingsJson)
                     {
                         App.Log.Info("CopyConfigFile source path " + SourcePath);
-                        string destinationFilePath = DestinationPath + "\\" + "settings.json";
+                        string destinationFilePath = DestinationPath + "\\" + Constants.SettingsJson;
                         App.Log.Info("CopyConfigFile destination path " + destinationFilePath);
                         file.CopyTo(destinationFilePath, true);
 
@@ -399,7 +399,7 @@ namespace QuaroLix.Util
             string destinationPath = String.Empty;
             if (((App)Application.Current).isExportMode)
             {
-                destinationPath = Path.Combine(Path.GetTempPath(), "QuaroLix");
+                destinationPath = Path.Combine(Path.GetTempPath(), Constants.QuaroLix);
             }
             else
             {
@@ -419,7 +419,7 @@ namespace QuaroLix.Util
             string sourcePath = String.Empty;
             if (((App)Application.Current).isExportMode)
             {
-                sourcePath = Path.Combine(Path.GetTempPath(), "QuaroLix");
+                sourcePath = Path.Combine(Path.GetTempPath(), Constants.QuaroLix);
             }
             else
             {

@@ -1041,9 +1041,9 @@ namespace QuaroLix.ViewModel
                     // We have to clean up a little - Installer creates a temp folder, which should be 
                     // deleted when we are switching to the export mode.
 
-                    if (Directory.Exists(Path.Combine(Path.GetTempPath(), "QuaroLix")))
+                    if (Directory.Exists(Path.Combine(Path.GetTempPath(), Constants.QuaroLix)))
                     {
-                        Directory.Delete(Path.Combine(Path.GetTempPath(), "QuaroLix"), true);
+                        Directory.Delete(Path.Combine(Path.GetTempPath(), Constants.QuaroLix), true);
                     }
 
                     // Runs after the temp package folder has been removed.
@@ -1154,7 +1154,7 @@ namespace QuaroLix.ViewModel
                     // GetTempPath ends with a backslash, so plain concatenation names a folder
                     // inside the temp directory. SuccessCommandHelper deletes this same folder in
                     // export mode.
-                    rootPath = Path.GetTempPath() + @"QuaroLix";
+                    rootPath = Path.GetTempPath() + Constants.QuaroLix;
                 }
                 else
                 {
