@@ -1553,7 +1553,7 @@ namespace QuaroLix.ViewModel
             _shellObject = Activator.CreateInstance(Type.GetTypeFromProgID("Shell.Application"));
             if (_shellObject != null)
             {
-                Folder folder = (Folder2)_shellObject.GetType().InvokeMember("NameSpace", System.Reflection.BindingFlags.InvokeMethod, null, _shellObject, new object[] { disk.Name });
+                Folder2 folder = (Folder2)_shellObject.GetType().InvokeMember("NameSpace", System.Reflection.BindingFlags.InvokeMethod, null, _shellObject, new object[] { disk.Name });
 
                 if (folder != null)
                 {

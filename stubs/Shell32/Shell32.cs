@@ -17,8 +17,6 @@ namespace Shell32
 
     public interface Folder
     {
-        FolderItem Self { get; }
-
         FolderItems Items();
 
         void CopyHere(object vItem, object vOptions);
@@ -26,5 +24,6 @@ namespace Shell32
 
     public interface Folder2 : Folder
     {
+        FolderItem Self { get; }
     }
 }
