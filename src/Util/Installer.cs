@@ -3,10 +3,8 @@ using QuaroLix.ViewModel;
 using Microsoft.Win32;
 using Newtonsoft.Json.Linq;
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
-using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows;
 
@@ -172,7 +170,6 @@ namespace QuaroLix.Util
             {
                 string jsonPath = DestinationRootPath + "GarlanixPresentation\\Software\\Windows\\settings.json";
                 string JSONtxt = File.ReadAllText(jsonPath);
-                Regex.Unescape(JSONtxt);
                 JObject jsonData = JObject.Parse(JSONtxt);
 
                 JArray useroptionObjectList = (JArray)jsonData["useroptions"]["useroption"];
@@ -215,7 +212,6 @@ namespace QuaroLix.Util
             // There is no try/catch here, so a missing file, device key or feature list throws to
             // the caller.
             string JSONtxt = File.ReadAllText(jsonPath);
-            Regex.Unescape(JSONtxt);
             JObject jsonData = JObject.Parse(JSONtxt);
 
             // A missing device key gives null, and PatchHoldNextButtonTask then throws
